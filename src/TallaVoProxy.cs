@@ -11,15 +11,17 @@ using Newtonsoft.Json;
 
 namespace TallaVo.POP.OpenAPI
 {
-    class TallaVoProxy
+    public class TallaVoProxy
     {
+        public static String RestUrl = "https://api.shop.example/open/rest";
+
         /// <summary>
         /// Builds the REST call URL with the method, token and format encoded as query values, and
         /// the version fixed at "2.0".
         /// </summary>
         public static Object Rest(String method, String token, String format)
         {
-            String url = "https://api.shop.example/open/rest?method={0}&access_token={1}&v={2}&format={3}";
+            String url = RestUrl + "?method={0}&access_token={1}&v={2}&format={3}";
             url = string.Format(url,
                 HttpUtility.UrlEncode(method),
                 HttpUtility.UrlEncode(token),

@@ -5,6 +5,7 @@ using System.IO;
 using System.Net;
 using TallaVo.POP.OpenAPI;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 
 namespace TallaVo.POP.OpenAPI.Helper
 {
@@ -19,9 +20,9 @@ namespace TallaVo.POP.OpenAPI.Helper
         /// <summary>
         /// The query string is already in the url, so this POST has no body.
         /// </summary>
-        public JavaScriptObject Post(string url)
+        public JObject Post(string url)
         {
-            JavaScriptObject result = null;
+            JObject result = null;
             WebResponse response = null;
             Stream responseStream = null;
             StreamReader sr = null;
@@ -35,10 +36,10 @@ namespace TallaVo.POP.OpenAPI.Helper
                 //直到request.GetResponse()程序才开始向目标网页发送Post请求
                 responseStream = response.GetResponseStream();
                 sr = new StreamReader(responseStream);
-                using (JsonReader reader = new JsonReader(sr))
+                using (JsonReader reader = new JsonTextReader(sr))
                 {
                     JsonSerializer ser = new JsonSerializer();
-                    result = (JavaScriptObject)ser.Deserialize(reader);
+                    result = (JObject)ser.Deserialize(reader);
                 }
                 return result;
             }catch(Exception ex)
@@ -60,7 +61,7 @@ namespace TallaVo.POP.OpenAPI.Helper
         {
             try
             {
-                JavaScriptObject query = Post(url);
+                JObject query = Post(url);
                 // A "code" other than "0" is a service error and becomes a TallaVoProxyException
                 // with its code and message.
                 if (query.ContainsKey("code") && (String)query["code"] != "0")
@@ -71,8 +72,8 @@ namespace TallaVo.POP.OpenAPI.Helper
                 {
                     // A successful reply must hold deliver_response.delivers; otherwise the cast
                     // or lookup throws.
-                    JavaScriptObject deliver_response = (JavaScriptObject)query["deliver_response"];
-                    JavaScriptArray result = (JavaScriptArray)deliver_response["delivers"];
+                    JObject deliver_response = (JObject)query["deliver_response"];
+                    JArray result = (JArray)deliver_response["delivers"];
 
                     return CreateDataTable(result);
                     
@@ -87,7 +88,7 @@ namespace TallaVo.POP.OpenAPI.Helper
         /// <summary>
         /// Columns come from the first record's keys only.
         /// </summary>
-        private static DataTable CreateDataTable(JavaScriptArray result)
+        private static DataTable CreateDataTable(JArray result)
         {
             DataTable dt = new DataTable();
             // An empty list gives a table with no columns and no rows.
@@ -96,21 +97,21 @@ namespace TallaVo.POP.OpenAPI.Helper
                 return dt;
             }
 
-            Dictionary<String, Object>.KeyCollection firstRows =
-                ((Dictionary<String,Object>)result[0]).Keys;
+            IEnumerable<JProperty> firstRows =
+                ((JObject)result[0]).Properties();
 
 
-            foreach (String o in firstRows)
+            foreach (JProperty o in firstRows)
             {
-                dt.Columns.Add(o);
+                dt.Columns.Add(o.Name);
             }
 
             for (int i = 0; i < result.Count; i++)
             {
                 dt.Rows.Add();
 
-                Dictionary<String, Object> rowObj = (Dictionary<String, Object>)result[i];
-                foreach (KeyValuePair<String, Object> kv in rowObj)
+                JObject rowObj = (JObject)result[i];
+                foreach (KeyValuePair<String, JToken> kv in rowObj)
                 {
                     // A key missing from the first record has no column, so setting it throws.
                     dt.Rows[i][kv.Key] = kv.Value;
