@@ -72,14 +72,14 @@ namespace TallaVo.POP.OpenAPI
 
                 //构造http请求的二进制数据格式
                 StringBuilder filesParam = new StringBuilder();
-                byte[] fileContent = null;
-                // Only the last file's bytes are kept in fileContent, while a header is written
-                // for every file; each header's content bytes are not placed after it.
+                List<byte> fileContent = new List<byte>();
+                // Each file's header is followed by that file's own bytes, in the dictionary's
+                // order.
                 foreach (KeyValuePair<string, FileItem> kv in fileParams)
                 {
                     string key = kv.Key;
-                    fileContent = kv.Value.getContent();
 
+                    filesParam.Clear();
                     filesParam.Append(stringKeyHeader);
                     filesParam.Append("Content-Disposition:form-data;name=\"");
                     filesParam.Append(key);
@@ -88,28 +88,30 @@ namespace TallaVo.POP.OpenAPI
                     filesParam.Append("\"\r\nContent-Type:");
                     filesParam.Append(kv.Value.getMimeType());
                     filesParam.Append("\r\n\r\n");
+                    fileContent.AddRange(System.Text.Encoding.UTF8.GetBytes(filesParam.ToString()));
+                    fileContent.AddRange(kv.Value.getContent());
                 }
                 
                 
-                byte[] byteFilesParam = System.Text.Encoding.UTF8.GetBytes(filesParam.ToString());
+                byte[] byteFilesParam = fileContent.ToArray();
                 byte[] byteEnd = System.Text.Encoding.UTF8.GetBytes("\r\n--" + boundary + "--\r\n");
                 
                 
                 //拼装 所有的 发送字符串
                 StringBuilder allSendString = new StringBuilder();
-                // Text fields come first, then file headers, then the raw file bytes, then the
+                // Text fields come first, then each file's header with its own bytes, then the
                 // closing boundary with its trailing dashes.
-                allSendString.Append(stringParams.ToString()).Append(filesParam.ToString());
+                allSendString.Append(stringParams.ToString());
                 
                 // 构造allRequest
                 Byte[] allRequest = System.Text.Encoding.UTF8.GetBytes(allSendString.ToString());
                 //添加allRequest + 文件的二进制数据
-                Byte[] b = new Byte[allRequest.Length + fileContent.Length + byteEnd.Length];
+                Byte[] b = new Byte[allRequest.Length + byteFilesParam.Length + byteEnd.Length];
                 Array.Copy(allRequest, b, allRequest.Length);
 
-                Array.Copy(fileContent, 0, b, allRequest.Length, fileContent.Length);
+                Array.Copy(byteFilesParam, 0, b, allRequest.Length, byteFilesParam.Length);
 
-                Array.Copy(byteEnd, 0, b, allRequest.Length + fileContent.Length, byteEnd.Length);
+                Array.Copy(byteEnd, 0, b, allRequest.Length + byteFilesParam.Length, byteEnd.Length);
 
                 //发送allRequest + 文件的二进制数据
                 byte[] data = conn.UploadData(url, "POST", b);
