@@ -5,6 +5,7 @@
 using System.Text;
 using System.Text.Json;
 using System.Xml.Linq;
+using Microsoft.Extensions.Primitives;
 
 WebApplication app = WebApplication.CreateBuilder(args).Build();
 
@@ -34,7 +35,7 @@ app.MapPost("/open/rest", (String access_token, String format) =>
 app.MapMethods("/echo", new[] { "GET", "POST" }, async (HttpRequest request) =>
 {
     StringBuilder text = new StringBuilder();
-    foreach (KeyValuePair<String, Microsoft.Extensions.Primitives.StringValues> kv in request.Query)
+    foreach (KeyValuePair<String, StringValues> kv in request.Query)
     {
         text.AppendLine("query " + kv.Key + " = " + kv.Value);
     }
@@ -42,7 +43,7 @@ app.MapMethods("/echo", new[] { "GET", "POST" }, async (HttpRequest request) =>
     if (request.HasFormContentType)
     {
         IFormCollection form = await request.ReadFormAsync();
-        foreach (KeyValuePair<String, Microsoft.Extensions.Primitives.StringValues> kv in form)
+        foreach (KeyValuePair<String, StringValues> kv in form)
         {
             text.AppendLine("field " + kv.Key + " = " + kv.Value);
         }
