@@ -72,9 +72,9 @@ namespace TallaVo.POP.OpenAPI.Utils
                 using (FileStream openStream = file.OpenRead())
                 {
                     byte[] content = new byte[openStream.Length];
-                    // A single Read of the full length; files of 2 GB or more overflow
+                    // Reads until the full length is in; files of 2 GB or more overflow
                     // Convert.ToInt32.
-                    openStream.Read(content, 0, Convert.ToInt32(openStream.Length));
+                    openStream.ReadExactly(content, 0, Convert.ToInt32(openStream.Length));
                     return content;
                 }
 
