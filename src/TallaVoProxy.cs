@@ -98,13 +98,11 @@ namespace TallaVo.POP.OpenAPI
                 
                 
                 //拼装 所有的 发送字符串
-                StringBuilder allSendString = new StringBuilder();
                 // Text fields come first, then each file's header with its own bytes, then the
                 // closing boundary with its trailing dashes.
-                allSendString.Append(stringParams.ToString());
                 
                 // 构造allRequest
-                Byte[] allRequest = System.Text.Encoding.UTF8.GetBytes(allSendString.ToString());
+                Byte[] allRequest = System.Text.Encoding.UTF8.GetBytes(stringParams.ToString());
                 //添加allRequest + 文件的二进制数据
                 Byte[] b = new Byte[allRequest.Length + byteFilesParam.Length + byteEnd.Length];
                 Array.Copy(allRequest, b, allRequest.Length);
